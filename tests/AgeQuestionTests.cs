@@ -45,7 +45,7 @@ namespace Tests {
     void choose(string option) {
       tap(view.dropDown);
       tap(view.content.Cast<Transform>().Single(item =>
-        item.gameObject.activeSelf && item.Cast<Transform>().Single().GetComponent<Text>().text == option
+        item.gameObject.activeSelf && item.Cast<Transform>().Single().gameObject.GetComponent<Text>().text == option
       ));
     }
 
