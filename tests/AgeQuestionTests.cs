@@ -57,6 +57,7 @@ namespace Tests {
     [Fact]
     public void answeringSendsTheAnswerAndGenderThenHides() {
       Assert.True(init.showInterstitial());
+      Assert.True(view.questionText.gameObject.activeInHierarchy);
       choose("18 or older");
       tap(view.girlToggle);
       tap(view.submit);
