@@ -111,6 +111,11 @@ namespace Tests {
       Assert.NotSame(view, test);
       Assert.True(test.gameObject.activeSelf);
       Assert.Equal("Do you like chicks?", test.questionText.text);
+      // Submitting the test questionnaire leaves the shown one working.
+      tap(test.submit);
+      choose("Under 13");
+      tap(view.submit);
+      Assert.Equal(new[] { "answer under_13", "gender not defined" }, sentEvents());
     }
 
     [Fact]

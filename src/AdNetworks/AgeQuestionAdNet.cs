@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.Immutable;
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.LORVARELGame.Configuration;
@@ -21,8 +22,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks
     public static Option<AgeQuestionBinding> prefab = F.none<AgeQuestionBinding>();
     private const AdNetwork NETWORK = AdNetwork.AgeQuestion;
     private static bool shownThisSession = false;
-    private static bool enableClick = true;
-    private static int selectedIndex;
+    // Kept for each questionnaire, so the console's test questionnaire leaves the shown one as it is.
+    private static readonly Dictionary<AgeQuestionBinding, bool> enableClick = new Dictionary<AgeQuestionBinding, bool>();
+    private static readonly Dictionary<AgeQuestionBinding, int> selectedIndex = new Dictionary<AgeQuestionBinding, int>();
 
     public enum Gender { Male, Female }
 
@@ -97,11 +99,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks
 
               // selectedIndex keeps the last selection across shows, so submit visibility must
               // follow that option; a NotNow option can hide submit.
-              var allowSubmit = data.config.options[selectedIndex].details.aValue.fold(true, notNow => notNow.allowSubmit);
+              var allowSubmit = data.config.options[selectedIndex[data.instance]].details.aValue.fold(true, notNow => notNow.allowSubmit);
               data.instance.submit.transform.parent.gameObject.SetActive(allowSubmit);
 
               // The previous submit disabled clicks; re-enable them for this showing.
-              enableClick = true;
+              enableClick[data.instance] = true;
               showQuestionnaire(data.instance);
               // Keeps NextSession entries suppressed until the app restarts.
               shownThisSession = true;
@@ -155,12 +157,13 @@ namespace com.beltelor.LORVARELGame.AdNetworks
       var prefabOpt = prefab.map(_prefab => {
         var instance = _prefab.clone();
         instance.radioButtons.SetActive(false);
+        enableClick[instance] = true;
         // The clone survives scene loads and is reused for every interstitial.
         UnityEngine.Object.DontDestroyOnLoad(instance);
 
         instance.dropDown.gameObject.uiClick().subscribe(_ => {
           // Ignores taps while the closing animation plays.
-          if (!enableClick) return;
+          if (!enableClick[instance]) return;
           instance.radioButtons.SetActive(false);
           instance.selectionTransform.gameObject.SetActive(false);
           instance.template.gameObject.SetActive(true);
@@ -173,7 +176,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks
           // Gender radio buttons appear only for Answer options.
           instance.radioButtons.SetActive(details.isC);
 
-          selectedIndex = __selectionIndex;
+          selectedIndex[instance] = __selectionIndex;
           instance.selectionText.text = cfg.options[__selectionIndex].text;
           instance.selectionTransform.gameObject.SetActive(true);
           instance.template.gameObject.SetActive(false);
@@ -203,14 +206,13 @@ namespace com.beltelor.LORVARELGame.AdNetworks
         instance.gameObject.SetActive(false);
         instance.questionText.text = cfg.questionText;
         instance.disclaimerText.text = cfg.disclaimerText;
-        // Starts on option 0, so options must not be empty; this also resets the shared
-        // selectedIndex.
+        // Starts on option 0, so options must not be empty.
         onSelectionButtonPress.Invoke(0);
 
         instance.submit.onClick.AddListener(() => {
-          if (!enableClick) return;
+          if (!enableClick[instance]) return;
 
-          cfg.options[selectedIndex].details.voidFold(
+          cfg.options[selectedIndex[instance]].details.voidFold(
             notNow => {
               foreach (var initD in initData) initD.analytics.Event(new GAEvent(C_AGE_QUESTIONNAIRE, "not_now", ""));
 
@@ -249,7 +251,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks
           // Clicks stay off while the animation reverses, and the object is hidden only after its
           // full duration.
           instance.animation.DOPlayBackwards();
-          enableClick = false;
+          enableClick[instance] = false;
           ASync.WithDelay(instance.animation.duration, () => instance.gameObject.SetActive(false));
         });
 
