@@ -45,7 +45,7 @@ namespace com.beltelor.LORVARELGame.Analytics {
       if (data.action != null) parameters.Add("action", FirebaseEvent.param(data.action));
       if (data.label != null) parameters.Add("label", FirebaseEvent.param(data.label));
       if (data.value.HasValue)
-        parameters.Add("value", FirebaseEvent.param((long) data.value.Value));
+        parameters.Add("value", FirebaseEvent.param(data.value.Value));
       Event("event", parameters);
     }
 
@@ -65,7 +65,7 @@ namespace com.beltelor.LORVARELGame.Analytics {
     public void Timing(GATiming data) {
       var parameters = FirebaseEvent.createEmptyParams();
       parameters.Add("type", FirebaseEvent.param("timing"));
-      parameters.Add("time_ms", FirebaseEvent.param((long) data.timeMs));
+      parameters.Add("time_ms", FirebaseEvent.param(data.timeMs));
       if (data.category != null) parameters.Add("category", FirebaseEvent.param(data.category));
       if (data.name != null) parameters.Add("name", FirebaseEvent.param(data.name));
       if (data.label != null) parameters.Add("label", FirebaseEvent.param(data.label));
