@@ -80,11 +80,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks
     public static AdNetworkProvider.IFactory factory = 
       new AdNetworkProvider.Factory<Option<FactoryData>>(
         AdNetwork.AgeQuestion, RuntimePlatform2.all,
-        initData => {
-          var cfg = initData.cfg;
-          var dataOpt = getData(F.some(initData), cfg.ageQuestion);
-          return createData(dataOpt);
-        },
+        initData => createData(getData(F.some(initData), initData.cfg.ageQuestion)),
         null,
         dataOpt => new InterstitialFns(
           NETWORK,
