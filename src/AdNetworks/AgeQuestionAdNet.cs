@@ -150,7 +150,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks
     }
 
     static Option<FactoryData> getData(Option<AdNetworkProvider.FactoryInitData> initData, AgeQuestionCfg cfg) {
-      var prefabOpt = prefab.map(_prefab => {
+      var dataOpt = prefab.map(_prefab => {
         var instance = _prefab.clone();
         instance.radioButtons.SetActive(false);
         enableClick[instance] = true;
@@ -166,14 +166,14 @@ namespace com.beltelor.LORVARELGame.AdNetworks
           instance.submit.transform.parent.gameObject.SetActive(false);
         });
 
-        Act<int> onSelectionButtonPress = __selectionIndex => {
-          var details = cfg.options[__selectionIndex].details;
+        Act<int> onSelectionButtonPress = selectionIndex => {
+          var details = cfg.options[selectionIndex].details;
           instance.submit.transform.parent.gameObject.SetActive(details.aValue.fold(true, notNow => notNow.allowSubmit));
           // Gender radio buttons appear only for Answer options.
           instance.radioButtons.SetActive(details.isC);
 
-          selectedIndex[instance] = __selectionIndex;
-          instance.selectionText.text = cfg.options[__selectionIndex].text;
+          selectedIndex[instance] = selectionIndex;
+          instance.selectionText.text = cfg.options[selectionIndex].text;
           instance.selectionTransform.gameObject.SetActive(true);
           instance.template.gameObject.SetActive(false);
         };
@@ -181,7 +181,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks
         // Captured per instance and never cleared, so a later answer reuses the earlier gender;
         // "not defined" if no toggle changed.
         Option<Gender> selectedGender = F.none<Gender>();
-        Act<Gender> onGenderButtonPress = _gender => { selectedGender = F.some(_gender); };
+        Act<Gender> onGenderButtonPress = gender => { selectedGender = F.some(gender); };
         // The new toggle value is ignored, so switching a toggle on or off records that toggle's
         // gender.
         instance.boyToggle.onValueChanged.AddListener(_ => onGenderButtonPress.Invoke(Gender.Male));
@@ -255,9 +255,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks
       });
 
       // Without a prefab the factory data is none and every show request returns false.
-      if (prefabOpt.isEmpty) Log.error($"Initializing {nameof(AgeQuestionAdNet)}, however prefab is not set!");
+      if (dataOpt.isEmpty) Log.error($"Initializing {nameof(AgeQuestionAdNet)}, however prefab is not set!");
 
-      return prefabOpt;
+      return dataOpt;
     }
   }
 }
